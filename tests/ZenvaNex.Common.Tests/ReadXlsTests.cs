@@ -1,0 +1,65 @@
+using System.IO;
+using ClosedXML.Excel;
+using Xunit;
+using ZenvaNex.Common.MmodExcel;
+
+namespace ZenvaNex.Common.Tests
+{
+    public class ReadXlsTests : TempFolderTest
+    {
+        [Fact]
+        public void OpenXlsAndGetDataGivesEachRowAnIdAndWritesItBack()
+        {
+            string file = Mmods.Write(Path.Combine(folder, "mmod.xls"), 0,
+                                      Mmods.Row(), Mmods.Row("AarNr", "31"), Mmods.Row("ModellNr", "2", "Modell", "S80"));
+            ExcelDataSheet sheet;
+            using (ReadXls reader = new ReadXls())
+            {
+                sheet = reader.OpenXlsAndGetData(file);
+                Assert.False(reader.HasValidationError);
+                Assert.Equal(string.Empty, reader.ErrorMessage);
+            }
+
+            Assert.Equal(3, sheet.Count);
+            Assert.Equal("31", sheet[1]["AarNr"].Value);
+            Assert.Equal("S80", sheet[2]["Modell"].Value);
+            using (XLWorkbook saved = new XLWorkbook(new MemoryStream(File.ReadAllBytes(file))))
+            {
+                IXLWorksheet ws = saved.Worksheet(1);
+                Assert.Equal("Id", ws.Cell("AY1").GetString());
+                Assert.Equal("Crc", ws.Cell("AZ1").GetString());
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal((1200000 + i).ToString(), ws.Cell(i + 2, 51).GetString());
+                    Assert.Equal(sheet[i]["Crc"].Value, ws.Cell(i + 2, 52).GetString());
+                    Assert.NotEqual(string.Empty, ws.Cell(i + 2, 52).GetString());
+                }
+            }
+
+            using (ReadXls reader = new ReadXls())
+            {
+                ExcelDataSheet again = reader.OpenXlsAndGetData(file);
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal((1200000 + i).ToString(), again[i]["Id"].Value);
+                    Assert.Equal(sheet[i]["Crc"].Value, again[i]["Crc"].Value);
+                }
+            }
+        }
+
+        [Fact]
+        public void WithoutValidationTheFileIsLeftAsItWas()
+        {
+            string file = Mmods.Write(Path.Combine(folder, "mmod.xlsx"), 0, Mmods.Row(), Mmods.Row("ModellNr", ""));
+            byte[] before = File.ReadAllBytes(file);
+            using (ReadXls reader = new ReadXls { UseValidation = false })
+            {
+                ExcelDataSheet sheet = reader.OpenXlsAndGetData(file);
+                Assert.Equal(2, sheet.Count);
+                Assert.Null(sheet[0]["Id"].Value);
+                Assert.False(reader.HasValidationError);
+            }
+            Assert.Equal(before, File.ReadAllBytes(file));
+        }
+    }
+}
