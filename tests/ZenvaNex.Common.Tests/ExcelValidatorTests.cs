@@ -52,5 +52,35 @@ namespace ZenvaNex.Common.Tests
                 Assert.NotEqual(crc, Crc(column, "9"));
             Assert.Equal(crc, Crc("Volym", "9"));
         }
+    
+        [Theory]
+        [InlineData("MaerkeNr")]
+        [InlineData("ModellNr")]
+        [InlineData("AarNr")]
+        [InlineData("xNr")]
+        [InlineData("xxNr")]
+        [InlineData("xxxNr")]
+        public void ValidateIdColumnsReportsTheRowOfAMissingNumber(string column)
+        {
+            ExcelValidator validator = new ExcelValidator();
+            Assert.Equal(string.Empty, validator.ValidateIdColumns(Mmods.Sheet(Mmods.Row(), Mmods.Row("AarNr", "31"))));
+
+            string errors = validator.ValidateIdColumns(Mmods.Sheet(Mmods.Row(), Mmods.Row(column, "")));
+            Assert.Contains("\n2\t\t\t" + column + "\n", errors.Replace("\r", ""));
+            Assert.DoesNotContain("\n1\t", errors.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void ValidateUniqueColumnsReportsTwoModellNamesForOneModellNr()
+        {
+            ExcelValidator validator = new ExcelValidator();
+            Assert.Equal(string.Empty, validator.ValidateUniqueColumns(Mmods.Sheet(Mmods.Row(), Mmods.Row("AarNr", "31"))));
+
+            string errors = validator.ValidateUniqueColumns(Mmods.Sheet(Mmods.Row(), Mmods.Row("AarNr", "31", "Modell", "S80")));
+            Assert.Contains("1201 har flera värden (2 st) på Modell", errors);
+            Assert.Contains("     V70 (1st)", errors);
+            Assert.Contains("     S80 (1st)", errors);
+            Assert.DoesNotContain("Modell_Sort", errors);
+        }
     }
 }

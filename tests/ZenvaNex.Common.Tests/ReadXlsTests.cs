@@ -61,5 +61,35 @@ namespace ZenvaNex.Common.Tests
             }
             Assert.Equal(before, File.ReadAllBytes(file));
         }
+    
+        [Fact]
+        public void ValidationReportsAnEmptyModellNrAndRowsDisagreeingOnVolym()
+        {
+            string file = Mmods.Write(Path.Combine(folder, "mmod.xlsx"), 0,
+                                      Mmods.Row(), Mmods.Row("Volym", "2500"), Mmods.Row("AarNr", "31", "ModellNr", ""));
+            using (ReadXls reader = new ReadXls())
+            {
+                reader.OpenXlsAndGetData(file);
+                Assert.True(reader.HasValidationError);
+                Assert.Contains("\n3\t\t\tModellNr", reader.ErrorMessage.Replace("\r", ""));
+                Assert.Contains("1201300101 har flera värden (2 st) på Volym", reader.ErrorMessage);
+                Assert.Contains("     2400 (1st)", reader.ErrorMessage);
+                Assert.Contains("     2500 (1st)", reader.ErrorMessage);
+            }
+        }
+
+        [Fact]
+        public void OnlyTheActiveSheetIsRead()
+        {
+            string file = Mmods.Write(Path.Combine(folder, "mmod.xlsx"), 2, Mmods.Row(), Mmods.Row("AarNr", "31"));
+            using (ReadXls reader = new ReadXls())
+                Assert.Equal(2, reader.OpenXlsAndGetData(file).Count);
+            using (XLWorkbook saved = new XLWorkbook(file))
+            {
+                IXLColumn ids = saved.Worksheet("Mmod").Column("AY");
+                Assert.Equal(3, ids.LastCellUsed().Address.RowNumber);
+                Assert.Equal("1200001", ids.Cell(3).GetString());
+            }
+        }
     }
 }

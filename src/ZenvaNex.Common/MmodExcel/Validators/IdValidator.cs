@@ -52,7 +52,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
             foreach (IdResult result in items)
             {
                 builder.AppendLine();
-                builder.AppendLine(String.Format("{0}\t\t\t{1}", result.FieldName, result.ErrorRow));
+                builder.AppendLine(String.Format("{0}\t\t\t{1}", result.ErrorRow, result.FieldName));
                 builder.AppendLine(LineBreak);
             }
             return builder.ToString();

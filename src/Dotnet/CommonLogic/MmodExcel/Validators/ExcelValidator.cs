@@ -5,6 +5,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
     using System.Linq;
     using System.Security.Cryptography;
     using System.Text;
+    using ZenvaNex.Common.MmodExcel.Types;
 
     /// <summary>
     /// Excel sheet validator
@@ -96,6 +97,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
         /// <returns></returns>
         public string ValidateUniqueColumns(ExcelDataSheet sheet)
         {
+            LoadMissingColumns(sheet);
             using (UniqueValidator validator = new UniqueValidator(customMmod))
             {
                 return validator.Validate();
@@ -109,7 +111,10 @@ namespace ZenvaNex.Common.MmodExcel.Validators
         /// <returns></returns>
         public string ValidateIdColumns(ExcelDataSheet sheet)
         {
-            using (IdValidator validator = new IdValidator(customMmod))
+            // The numbers as they stand in the sheet: LoadMissingColumns pads and joins them
+            List<Mmod> rows = sheet.ConvertTo(new Mmod(), false, true);
+            for (int i = 0; i < rows.Count; i++) rows[i].SourceRowIndex = i + 1;
+            using (IdValidator validator = new IdValidator(rows))
             {
                 return validator.Validate();
             }

@@ -80,7 +80,7 @@ namespace ZenvaNex.Common.MmodExcel
             if (book == null) throw new NullReferenceException("Excel workbook is not open");
 
             excelDataSheet = new ExcelDataSheet(true);
-            for (int i = 0; i < book.Worksheets.Count; i++)
+            // The data is on the active sheet
             {
                 int headerRow = 1;
                 worksheet = (Worksheet)book.ActiveSheet;
