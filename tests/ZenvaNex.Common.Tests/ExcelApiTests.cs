@@ -71,10 +71,11 @@ namespace ZenvaNex.Common.Tests
         }
 
         [Fact]
-        public void SaveAsRefusesAFileNameWithoutExcelExtension()
+        public void RefusesWorkWithoutAWorkbookOrABadFileName()
         {
             using (ExcelApi api = new ExcelApi())
             {
+                Assert.Throws<Exception>(() => api.AddSheet("Second"));
                 api.CreateXls();
                 Assert.Throws<NullReferenceException>(() => api.SaveAs(""));
                 Assert.Throws<Exception>(() => api.SaveAs(Path.Combine(folder, "book.txt")));

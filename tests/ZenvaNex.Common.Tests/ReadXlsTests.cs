@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using ClosedXML.Excel;
 using Xunit;
@@ -11,7 +12,8 @@ namespace ZenvaNex.Common.Tests
         public void OpenXlsAndGetDataGivesEachRowAnIdAndWritesItBack()
         {
             string file = Mmods.Write(Path.Combine(folder, "mmod.xls"), 0,
-                                      Mmods.Row(), Mmods.Row("AarNr", "31"), Mmods.Row("ModellNr", "2", "Modell", "S80"));
+                                      Mmods.Row(), Mmods.Row("AarNr", "31"), Mmods.Row("ModellNr", "2", "Modell", "S80"),
+                                      Mmods.Row("AarNr_descr_ID", "aaa: a sixth column like this ends the data"));
             ExcelDataSheet sheet;
             using (ReadXls reader = new ReadXls())
             {
@@ -26,6 +28,7 @@ namespace ZenvaNex.Common.Tests
             using (XLWorkbook saved = new XLWorkbook(new MemoryStream(File.ReadAllBytes(file))))
             {
                 IXLWorksheet ws = saved.Worksheet(1);
+                Assert.Equal(4, ws.Column("AY").LastCellUsed().Address.RowNumber);
                 Assert.Equal("Id", ws.Cell("AY1").GetString());
                 Assert.Equal("Crc", ws.Cell("AZ1").GetString());
                 for (int i = 0; i < 3; i++)
@@ -45,6 +48,19 @@ namespace ZenvaNex.Common.Tests
                     Assert.Equal(sheet[i]["Crc"].Value, again[i]["Crc"].Value);
                 }
             }
+        }
+
+        [Fact]
+        public void AHeaderWithAnEmptyColumnIsRefused()
+        {
+            string file = Mmods.Write(Path.Combine(folder, "mmod.xlsx"), 0, Mmods.Row());
+            using (XLWorkbook book = new XLWorkbook(file))
+            {
+                book.Worksheet(1).Cell("AX1").Value = Blank.Value;
+                book.Save();
+            }
+            using (ReadXls reader = new ReadXls())
+                Assert.Throws<NullReferenceException>(() => reader.OpenXlsAndGetData(file));
         }
 
         [Fact]
