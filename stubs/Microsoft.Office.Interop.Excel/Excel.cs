@@ -13,7 +13,7 @@ using ClosedXML.Excel;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlFileFormat { xlAddIn = 18, xlWorkbookDefault = 51 }
+    public enum XlFileFormat { xlWorkbookDefault = 51, xlExcel8 = 56 }
 
     public enum XlSaveAsAccessMode { xlNoChange = 1 }
 

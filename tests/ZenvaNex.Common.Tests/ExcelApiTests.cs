@@ -16,7 +16,9 @@ namespace ZenvaNex.Common.Tests
             string file = Path.Combine(folder, "book.xlsx");
             using (ExcelApi api = new ExcelApi())
             {
-                api.RenameSheet(api.CreateXls(), "First");
+                Worksheet first = api.CreateXls();
+                api.RenameSheet(first, "First");
+                api.AddItemToSpreadsheet(1, 1, first, "alone");
                 Worksheet ws = api.AddSheet("Second");
                 api.SetColumnHeader(ws, 1, "Plain");
                 api.SetColumnHeader(ws, 2, "Bold", true, false);
@@ -31,6 +33,7 @@ namespace ZenvaNex.Common.Tests
                 api.FormatColumnText(ws, 3);
                 api.SetColumnWidth(ws, 1, 30);
                 api.AutoFitColumn(ws, 4);
+                api.AddSheet("Empty");
                 api.SaveAs(file);
             }
 
@@ -38,6 +41,8 @@ namespace ZenvaNex.Common.Tests
             {
                 Workbook book = api.OpenXls(file);
                 Assert.Null(api.OpenSheet(book, "Third"));
+                Assert.Equal("alone", api.GetUsedRange(api.OpenSheet(book, "First"))[1, 1]);
+                Assert.Null(api.GetUsedRange(api.OpenSheet(book, "Empty"))[1, 1]);
                 object[,] data = api.GetUsedRange(api.OpenSheet(book, "Second"));
                 Assert.Equal(4, data.GetLength(0));
                 Assert.Equal(4, data.GetLength(1));

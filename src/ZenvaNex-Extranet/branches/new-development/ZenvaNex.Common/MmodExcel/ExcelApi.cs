@@ -164,7 +164,7 @@ namespace ZenvaNex.Common.MmodExcel
             FileInfo info = new FileInfo(filename);
             if (info.Extension != ".xls" && info.Extension != ".xlsx") throw new Exception("Filename is wrong, incorrect extension");
             Workbook book = _excel.Workbooks[1];
-            XlFileFormat format = XlFileFormat.xlAddIn;
+            XlFileFormat format = XlFileFormat.xlExcel8;
             if (info.Extension == ".xlsx") format = XlFileFormat.xlWorkbookDefault;
             book.SaveAs(filename, format, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
         }
@@ -487,7 +487,12 @@ namespace ZenvaNex.Common.MmodExcel
             int rowCt = GetRowCount(ws);
             string endCell = GetExcelColumnName(GetColumnCount(ws));
             Range usedRange = ws.get_Range(startCell, endCell + rowCt);
-            object[,] array = (object[,])usedRange.Value2;
+            object[,] array = usedRange.Value2 as object[,];
+            if (array == null)
+            {   // A single cell gives its value alone
+                array = (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
+                array[1, 1] = usedRange.Value2;
+            }
             rowCount = array.GetLength(0);
             columnCount = array.GetLength(1);
             return array;
@@ -501,10 +506,12 @@ namespace ZenvaNex.Common.MmodExcel
         /// <returns>int</returns>
         protected int GetColumnCount(Worksheet sheet)
         {
-            return sheet.Cells.Find("*", System.Reflection.Missing.Value,
+            Range last = sheet.Cells.Find("*", System.Reflection.Missing.Value,
                                   System.Reflection.Missing.Value, System.Reflection.Missing.Value,
                                   Microsoft.Office.Interop.Excel.XlSearchOrder.xlByColumns, XlSearchDirection.xlPrevious, false,
-                                  System.Reflection.Missing.Value, System.Reflection.Missing.Value).Column;
+                                  System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+            // An empty sheet is used up to A1, as in Excel
+            return last == null ? 1 : last.Column;
         }
 
         /// <summary>
@@ -514,10 +521,12 @@ namespace ZenvaNex.Common.MmodExcel
         /// <returns>int</returns>
         protected int GetRowCount(Worksheet sheet)
         {
-            return sheet.Cells.Find("*", System.Reflection.Missing.Value,
+            Range last = sheet.Cells.Find("*", System.Reflection.Missing.Value,
                                   System.Reflection.Missing.Value, System.Reflection.Missing.Value,
                                   Microsoft.Office.Interop.Excel.XlSearchOrder.xlByRows, XlSearchDirection.xlPrevious, false,
-                                  System.Reflection.Missing.Value, System.Reflection.Missing.Value).Row;
+                                  System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+            // An empty sheet is used up to A1, as in Excel
+            return last == null ? 1 : last.Row;
         }
 
 
