@@ -12,16 +12,18 @@ namespace ZenvaNex.Common.Tests
             public string Modell { get; set; }
             public int Modell_Sort { get; set; }
             public int AarNr_descr_ID { get; set; }
+            public string Volym { get; set; }
         }
 
         [Fact]
         public void ConvertToMapsColumnsToProperties()
         {
-            ExcelDataSheet sheet = Mmods.Sheet(Mmods.Row("Modell", "", "Modell_Sort", "7", "AarNr_descr_ID", ""));
+            ExcelDataSheet sheet = Mmods.Sheet(Mmods.Row("Modell", "", "Modell_Sort", "7", "AarNr_descr_ID", "", "Volym", null));
 
             Target exact = sheet.ConvertTo(new Target())[0];
             Assert.Null(exact.maerkenr);
             Assert.Null(exact.Modell);
+            Assert.Null(exact.Volym);
             Assert.Equal(7, exact.Modell_Sort);
 
             foreach (Target loose in new[] { sheet.ConvertTo(new Target(), false, true)[0], sheet[0].ConvertTo(new Target(), false, true) })
@@ -30,6 +32,7 @@ namespace ZenvaNex.Common.Tests
                 Assert.Equal(string.Empty, loose.Modell);
                 Assert.Equal(7, loose.Modell_Sort);
                 Assert.Equal(0, loose.AarNr_descr_ID);
+                Assert.Equal(string.Empty, loose.Volym);
             }
             Assert.Null(sheet[0].ConvertTo(new Target()).maerkenr);
         }

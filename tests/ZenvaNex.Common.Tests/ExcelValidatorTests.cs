@@ -68,6 +68,12 @@ namespace ZenvaNex.Common.Tests
             string errors = validator.ValidateIdColumns(Mmods.Sheet(Mmods.Row(), Mmods.Row(column, "")));
             Assert.Contains("\n2\t\t\t" + column + "\n", errors.Replace("\r", ""));
             Assert.DoesNotContain("\n1\t", errors.Replace("\r", ""));
+
+            // A cell that holds no value at all counts as an empty one
+            ExcelDataSheet empty = Mmods.Sheet(Mmods.Row(), Mmods.Row(column, ""));
+            ExcelDataSheet unset = Mmods.Sheet(Mmods.Row(), Mmods.Row(column, null));
+            Assert.Equal(errors, validator.ValidateIdColumns(unset));
+            Assert.Equal(validator.ValidateUniqueColumns(empty), validator.ValidateUniqueColumns(unset));
         }
 
         [Fact]

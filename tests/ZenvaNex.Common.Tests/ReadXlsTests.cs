@@ -79,15 +79,16 @@ namespace ZenvaNex.Common.Tests
         }
     
         [Fact]
-        public void ValidationReportsAnEmptyModellNrAndRowsDisagreeingOnVolym()
+        public void ValidationReportsBadNumbersAndRowsDisagreeingOnVolym()
         {
             string file = Mmods.Write(Path.Combine(folder, "mmod.xlsx"), 0,
-                                      Mmods.Row(), Mmods.Row("Volym", "2500"), Mmods.Row("AarNr", "31", "ModellNr", ""));
+                                      Mmods.Row(), Mmods.Row("Volym", "2500"), Mmods.Row("AarNr", "31", "ModellNr", ""), Mmods.Row("AarNr", "3a"));
             using (ReadXls reader = new ReadXls())
             {
                 reader.OpenXlsAndGetData(file);
                 Assert.True(reader.HasValidationError);
                 Assert.Contains("\n3\t\t\tModellNr", reader.ErrorMessage.Replace("\r", ""));
+                Assert.Contains("\n4\t\t\tAarNr", reader.ErrorMessage.Replace("\r", ""));
                 Assert.Contains("1201300101 har flera värden (2 st) på Volym", reader.ErrorMessage);
                 Assert.Contains("     2400 (1st)", reader.ErrorMessage);
                 Assert.Contains("     2500 (1st)", reader.ErrorMessage);

@@ -116,7 +116,7 @@ namespace ZenvaNex.Common.MmodExcel
                     {
                         
 
-                        if (!string.IsNullOrEmpty(cell.Value.ToString()))
+                        if (!string.IsNullOrEmpty(Convert.ToString(cell.Value)))
                         {
                             correspondingProp.SetValue(instanceOfClass, Convert.ChangeType(cell.Value, correspondingProp.PropertyType), null);
                         }

@@ -188,7 +188,7 @@ namespace ZenvaNex.Common.MmodExcel
                     {
                         if(prop.CanWrite )
                         {
-                            if (!string.IsNullOrEmpty(cell.Value.ToString()))
+                            if (!string.IsNullOrEmpty(Convert.ToString(cell.Value)))
                             {
                                 prop.SetValue(inst, Convert.ChangeType(cell.Value, prop.PropertyType), null);
                             }

@@ -24,7 +24,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators {
             customMmod.ForEach(c => c.xxxNr = c.xxxNr.Length < 2 ? "0" + c.xxxNr : c.xxxNr);
             customMmod.ForEach(c => c.xxxxNr = c.xxxxNr.Length < 2 ? "0" + c.xxxxNr : c.xxxxNr);
 
-            customMmod.ForEach(c => c.Aar = (int.Parse(c.AarNr) + 1970).ToString());
+            customMmod.ForEach(c => c.Aar = int.TryParse(c.AarNr, out i) ? (i + 1970).ToString() : null);
             customMmod.ForEach(c => c.ModellNr = c.MaerkeNr + c.ModellNr);
             customMmod.ForEach(c => c.AarNr = c.ModellNr + c.AarNr);
             customMmod.ForEach(c => c.Systyp = c.SystypNr);
