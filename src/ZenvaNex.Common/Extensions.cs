@@ -9,7 +9,7 @@ namespace ZenvaNex.Common {
         }
 
         public static IEnumerable<T> Distinct<T>(this IEnumerable<T> items, Func<T, T, bool> equals) {
-            return items.Distinct(new DelegateComparer<T>(equals, null));
+            return items.Distinct(new DelegateComparer<T>(equals, item => 0));
         }        
     }
 }

@@ -13,8 +13,8 @@ namespace ZenvaNex.Common.Tests
             string[] items = { "a", "A", "b", "a" };
 
             Assert.Equal(new[] { "a", "b" }, items.Distinct(sameIgnoringCase, s => s.ToLowerInvariant().GetHashCode()).ToArray());
-            // Without a hash delegate the items' own hash codes decide which of them are compared
-            Assert.Equal(new[] { "a", "A", "b" }, items.Distinct(sameIgnoringCase).ToArray());
+            // Without a hash delegate every item is compared with the delegate
+            Assert.Equal(new[] { "a", "b" }, items.Distinct(sameIgnoringCase).ToArray());
         }
     }
 }
