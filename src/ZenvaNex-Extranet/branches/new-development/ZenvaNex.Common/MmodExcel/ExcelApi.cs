@@ -487,11 +487,12 @@ namespace ZenvaNex.Common.MmodExcel
             int rowCt = GetRowCount(ws);
             string endCell = GetExcelColumnName(GetColumnCount(ws));
             Range usedRange = ws.get_Range(startCell, endCell + rowCt);
-            object[,] array = usedRange.Value2 as object[,];
+            object value = usedRange.Value2;
+            object[,] array = value as object[,];
             if (array == null)
             {   // A single cell gives its value alone
                 array = (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
-                array[1, 1] = usedRange.Value2;
+                array[1, 1] = value;
             }
             rowCount = array.GetLength(0);
             columnCount = array.GetLength(1);
