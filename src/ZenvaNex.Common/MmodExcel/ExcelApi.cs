@@ -13,8 +13,8 @@ namespace ZenvaNex.Common.MmodExcel
     /// <summary>
     /// Class for working with excel documents
     /// Use:
-    ///     102: - OpenXls to open an excel file
-    ///     105: - CreateXls to create an empty excel file write the data you want and then call SaveAs
+    ///     - OpenXls to open an excel file
+    ///     - CreateXls to create an empty excel file write the data you want and then call SaveAs
     /// </summary>
     public class ExcelApi : IDisposable
     {
@@ -80,7 +80,7 @@ namespace ZenvaNex.Common.MmodExcel
 
         }
         /// <summary>
-        /// 100: Create new instance of excel and open the given workbook
+        /// Create new instance of excel and open the given workbook
         /// </summary>
         /// <returns></returns>
         public Workbook OpenXls(string fileName)
@@ -116,7 +116,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 104: Creates a new workbook and returns its first sheet
+        /// Creates a new workbook and returns its first sheet
         /// </summary>
         /// <returns></returns>
         public Worksheet CreateXls()
@@ -155,7 +155,7 @@ namespace ZenvaNex.Common.MmodExcel
 
         }
         /// <summary>
-        /// 106: Saves the first workbook as excel file
+        /// Saves the first workbook as excel file
         /// </summary>
         /// <param name="filename"></param>
         public void SaveAs(string filename)
@@ -170,7 +170,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 100: Gets a specific worksheet by the name
+        /// Gets a specific worksheet by the name
         /// </summary>
         /// <param name="book"></param>
         /// <param name="sheetName"></param>
@@ -298,7 +298,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 108: Adds a spreadsheet from a starting location(ROW/COLUMN)
+        /// Adds a spreadsheet from a starting location(ROW/COLUMN)
         /// Example AddItemsToSpreadsheet(2, 1, ws, items), will add the array items to ws at
         /// Row  = 2, Col = 1 and then fill any other columns or rows with the rest of the items in the
         /// array.
@@ -346,7 +346,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 109: Adds a header value to the worksheet
+        /// Adds a header value to the worksheet
         /// </summary>
         /// <param name="ws"></param>
         /// <param name="column"></param>
@@ -359,7 +359,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 109: Adds a header value to the worksheet
+        /// Adds a header value to the worksheet
         /// </summary>
         /// <param name="ws"></param>
         /// <param name="column"></param>
@@ -405,7 +405,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 101: Format a column as a given format
+        /// Format a column as a given format
         /// </summary>
         /// <param name="ws">Your worksheet</param>
         /// <param name="col">The column you want to format</param>
@@ -416,7 +416,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 103: Sets the column as type text
+        /// Sets the column as type text
         /// </summary>
         /// <param name="ws">Your worksheet</param>
         /// <param name="col">The column you want to format</param>
@@ -449,7 +449,7 @@ namespace ZenvaNex.Common.MmodExcel
 
 
         /// <summary>
-        /// 14: Checks if a row is empty
+        /// Checks if a row is empty
         /// </summary>
         /// <param name="array"></param>
         /// <param name="row"></param>
@@ -476,7 +476,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 9: Gets the data from a excel sheet with an open instance and parses the sheet into an multidimensional array
+        /// Gets the data from a excel sheet with an open instance and parses the sheet into an multidimensional array
         /// You need to call OpenXls first and then send the worksheet to this method to get the data
         /// </summary>
         /// <param name="ws">The open worksheet</param>
@@ -516,7 +516,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 101: Gets the row count from a worksheet
+        /// Gets the row count from a worksheet
         /// </summary>
         /// <param name="sheet">The worksheet</param>
         /// <returns>int</returns>
@@ -532,7 +532,7 @@ namespace ZenvaNex.Common.MmodExcel
 
 
         /// <summary>
-        /// 10: Quits the excel session and clears the lists
+        /// Quits the excel session and clears the lists
         /// </summary>
         public void Dispose()
         {
@@ -554,7 +554,7 @@ namespace ZenvaNex.Common.MmodExcel
         }
 
         /// <summary>
-        /// 99: Renames a sheet
+        /// Renames a sheet
         /// </summary>
         /// <param name="sheet">the sheet you want to rename</param>
         /// <param name="newName">the new name of the sheet</param> 
