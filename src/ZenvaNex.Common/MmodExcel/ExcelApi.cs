@@ -47,8 +47,7 @@ namespace ZenvaNex.Common.MmodExcel
                 Process[] processesBefore = Process.GetProcessesByName("excel");
                 for (int i = 0; i < processesBefore.Length; i++)
                 {
-                    Process process = processesBefore[i];
-                    processes.Add(process);
+                    processes.Add(processesBefore[i]);
                 }
                 // Create new instance of excel
                 _excel = new ApplicationClass();

@@ -20,7 +20,7 @@ namespace ZenvaNex.Common.MmodExcel {
         public object Value { get; set; }
 
         public ExcelDataCell()
-            : this( -1, ( ExcelDataColumnHeader ) null ) {
+            : this( -1, null ) {
         }
 
         public ExcelDataCell( int row, ExcelDataColumnHeader header ) {

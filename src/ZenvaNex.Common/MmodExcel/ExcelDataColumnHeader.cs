@@ -35,7 +35,7 @@ namespace ZenvaNex.Common.MmodExcel {
         }
 
         public override string ToString() {
-            return string.Format( "ColumnName {0}, DataIndex: {1}", ( object ) this._columnName, ( object ) this._dataIndex );
+            return string.Format( "ColumnName {0}, DataIndex: {1}", this._columnName, this._dataIndex );
         }
     }
 }

@@ -151,8 +151,8 @@ namespace ZenvaNex.Common.MmodExcel
         {
             // Write the Id and checksum headers into columns AY and AZ
             int headerRow = 1;
-            ((Range)ws.get_Range(ws.Cells[1, GetColumnNumber("AY")], ws.Cells[1, GetColumnNumber("AY")])).Value2 = "Id";
-            ((Range)ws.get_Range(ws.Cells[1, GetColumnNumber("AZ")], ws.Cells[1, GetColumnNumber("AZ")])).Value2 = "Crc";
+            ws.get_Range(ws.Cells[headerRow, GetColumnNumber("AY")], ws.Cells[headerRow, GetColumnNumber("AY")]).Value2 = "Id";
+            ws.get_Range(ws.Cells[headerRow, GetColumnNumber("AZ")], ws.Cells[headerRow, GetColumnNumber("AZ")]).Value2 = "Crc";
             int numberOfCols = GetColumnCount(ws);
 
             Range range = ws.get_Range("A1", GetExcelColumnName(numberOfCols) + headerRow);

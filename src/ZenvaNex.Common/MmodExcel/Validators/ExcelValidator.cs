@@ -186,9 +186,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
 
         public List<string> Duplicates(List<string> columnData)
         {
-            var tmpList = columnData.FindAll(i => columnData.FindAll(j => j == i && !string.IsNullOrEmpty(j)).Count() > 1).Distinct().ToList();
-
-            return tmpList;
+            return columnData.FindAll(i => columnData.FindAll(j => j == i && !string.IsNullOrEmpty(j)).Count() > 1).Distinct().ToList();
         }
 
         public string CalculateCrc(ExcelDataRow row)

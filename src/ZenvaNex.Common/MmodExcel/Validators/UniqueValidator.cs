@@ -56,13 +56,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.ModellNr, m.Modell } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.ModellNr,
                             Field = g.Key.Modell,
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -70,8 +70,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Modell",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueModellSort()
         {
@@ -79,13 +78,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.ModellNr, m.Modell_Sort } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.ModellNr,
                             Field = g.Key.Modell_Sort.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -93,8 +92,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Modell_Sort",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniquePKTX()
         {
@@ -102,13 +100,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xNr, m.Pkt_x } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xNr,
                             Field = g.Key.Pkt_x.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -116,8 +114,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Pkt_x",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueVolym()
         {
@@ -125,13 +122,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xNr, m.Volym } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xNr,
                             Field = g.Key.Volym.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -139,8 +136,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Volym",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXDescriptionID()
         {
@@ -148,13 +144,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xNr, m.x_descr_ID } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xNr,
                             Field = g.Key.x_descr_ID.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -162,8 +158,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "x_descr_ID",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXDescription()
         {
@@ -171,13 +166,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xNr, m.x } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xNr,
                             Field = g.Key.x.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -185,8 +180,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "x",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
 
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniquePKTXX()
@@ -195,13 +189,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxNr, m.Pkt_xx } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxNr,
                             Field = g.Key.Pkt_xx.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -209,8 +203,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Pkt_xx",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniquePKTXXD()
         {
@@ -218,13 +211,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxNr, m.Pkt_xxd } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxNr,
                             Field = g.Key.Pkt_xxd.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -232,8 +225,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Pkt_xxd",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXXDescriptionID()
         {
@@ -241,13 +233,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxNr, m.xx_descr_ID } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxNr,
                             Field = g.Key.xx_descr_ID.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -255,8 +247,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "xx_descr_ID",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXXDescription()
         {
@@ -264,13 +255,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxNr, m.xx } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxNr,
                             Field = g.Key.xx.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -278,8 +269,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "xx",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
 
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXXXDescriptionID()
@@ -288,13 +278,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxNr, m.xxx_descr_ID } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxNr,
                             Field = g.Key.xxx_descr_ID.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -302,8 +292,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "xxx_descr_ID",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXXXDescription()
         {
@@ -311,13 +300,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxNr, m.xxx } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxNr,
                             Field = g.Key.xxx.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -325,8 +314,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "xxx",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
 
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueBlinkProt()
@@ -335,13 +323,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.Blink_Prot } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.Blink_Prot.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -349,8 +337,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Blink_Prot",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueECUBlink()
         {
@@ -358,13 +345,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.ECU_Blink } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.ECU_Blink.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -372,8 +359,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "ECU_Blink",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueECUOBD()
         {
@@ -381,13 +367,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.ECU_OBD } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.ECU_OBD.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -395,8 +381,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "ECU_OBD",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueECUPar()
         {
@@ -404,13 +389,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.ECU_Par } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.ECU_Par.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -418,8 +403,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "ECU_Par",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueOBD1Prot()
         {
@@ -427,13 +411,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.OBD1_Prot } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.OBD1_Prot.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -441,8 +425,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "OBD1_Prot",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueOBD2Prot()
         {
@@ -450,13 +433,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.OBD2_Prot } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.OBD2_Prot.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -464,8 +447,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "OBD2_Prot",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueParProt()
         {
@@ -473,13 +455,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.Par_Prot } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.Par_Prot.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -487,8 +469,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "Par_Prot",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
 
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXXXXDescriptionID()
@@ -497,13 +478,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.xxxx_descr_ID } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.xxxx_descr_ID.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -511,8 +492,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "xxxx_descr_ID",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
         private List<ResultOfUniquenessCheck> ValidateCustomMmod_UniqueXXXX()
         {
@@ -520,13 +500,13 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                         group m by new { m.xxxxNr, m.xxxx } into g
                         select new ResultOfUniquenessCheck.Locations
                         {
-                            Num = ( g.Cast<Mmod>() ).Count(),
+                            Num = g.Count(),
                             ID = g.Key.xxxxNr,
                             Field = g.Key.xxxx.ToString(),
                         };
             var subtable = from s in query
                            group s by new { s.ID } into g2
-                           where ( g2.Cast<ResultOfUniquenessCheck.Locations>() ).Count() > 1
+                           where g2.Count() > 1
                            select new ResultOfUniquenessCheck
                            {
                                ID = g2.Key.ID,
@@ -534,8 +514,7 @@ namespace ZenvaNex.Common.MmodExcel.Validators
                                FieldName = "xxxx",
                                LocationInfo = (from k in query where k.ID == g2.Key.ID select k).ToList()
                            };
-            var returnresult = subtable.ToList();
-            return ( returnresult.ToList() );
+            return subtable.ToList();
         }
 
         private static string ResultsOfUniquenessTestsToString( List<ResultOfUniquenessCheck> list )
