@@ -260,17 +260,17 @@ namespace ZenvaNex.Common.MmodExcel
         /// <returns></returns>
         public string GetExcelColumnName(int nCol)
         {
-            string alfieri = "0ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+            string letters = "0ABCDEFGHIJKLMNOPQRSTUVWXYZ";
             string res = string.Empty;
             while (nCol > 26)
             {
                 int mod = nCol % 26;
                 if (mod == 0) mod = 26;
                 nCol = (nCol - mod) / 26;
-                res = alfieri[mod] + res;
+                res = letters[mod] + res;
             }
             if (nCol != 0)
-                res = alfieri[nCol] + res;
+                res = letters[nCol] + res;
 
             return res;
         }

@@ -160,10 +160,10 @@ namespace ZenvaNex.Common.MmodExcel
             object[,] xlsArray = (object[,])range.Value2;
             for (int col = 1; col <= numberOfCols; col++)
             {
-                string x = Convert.ToString(xlsArray[headerRow, col]);
-                if (string.IsNullOrEmpty(x)) throw new NullReferenceException("Column header is missing, check so last columns are named id and crc");
+                string columnName = Convert.ToString(xlsArray[headerRow, col]);
+                if (string.IsNullOrEmpty(columnName)) throw new NullReferenceException("Column header is missing, check so last columns are named id and crc");
 
-                var columnHeader = excelDataSheet.Columns.Find(c => c.ColumnName == xlsArray[headerRow, col].ToString());
+                var columnHeader = excelDataSheet.Columns.Find(c => c.ColumnName == columnName);
                 if (columnHeader != null)
                 {
 
